@@ -1,0 +1,8 @@
+/// <summary>
+/// Currencies reported to GameAnalytics.
+/// </summary>
+public enum GACurrencyDef
+{
+    exp,
+    diamonds
+}
