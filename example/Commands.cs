@@ -63,14 +63,15 @@ public static class Commands
 
     /// <summary>
     /// A UI button's call: a public method, static or on the scene's object of that type
-    /// (TYPE@NAME: on the object of that name), the overload chosen by the count of arguments.
+    /// (TYPE@NAME: on the object of that name), the overload chosen by the count of arguments;
+    /// optional parameters left out take their defaults.
     /// </summary>
     public static object Call(string target, string methodName, params string[] args)
     {
         Type type = FindType(target.Split('@')[0]);
         MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-            .First(m => m.Name == methodName && m.GetParameters().Length == args.Length);
-        object[] values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
+            .First(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && args.Length <= m.GetParameters().Length);
+        object[] values = method.GetParameters().Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
         try
         {
             return method.Invoke(method.IsStatic ? null : FindInstance(target), values);

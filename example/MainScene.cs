@@ -44,19 +44,19 @@ public static class MainScene
     {
         MissionFrame frame = Add<MissionFrame>(name + index, parent);
         frame.missionIndex = index;
-        frame.descriptionText = NewText(name + index + " description", frame.transform);
-        frame.progressText = NewText(name + index + " progress", frame.transform);
-        frame.doneObj = Obj(name + index + " done", frame.transform);
-        frame.collectedObj = Obj(name + index + " collected", frame.transform);
+        frame.descriptionText = NewText(name + index + "Description", frame.transform);
+        frame.progressText = NewText(name + index + "Progress", frame.transform);
+        frame.doneObj = Obj(name + index + "Done", frame.transform);
+        frame.collectedObj = Obj(name + index + "Collected", frame.transform);
         return frame;
     }
 
     static PlayerPreviewObject NewPreview(string name, Transform parent, Texture2D[] ballTextures)
     {
         PlayerPreviewObject preview = Add<PlayerPreviewObject>(name, parent);
-        preview.ballMaterial = new Material(Shader.Find("Ball")) { name = name + " ball" };
+        preview.ballMaterial = new Material(Shader.Find("Ball")) { name = name + "Ball" };
         preview.ballTextures = ballTextures;
-        preview.hats = Many(22, i => Obj(name + " hat " + i, preview.transform));
+        preview.hats = Many(22, i => Obj(name + "Hat" + i, preview.transform));
         return preview;
     }
 
@@ -69,9 +69,9 @@ public static class MainScene
         {
             BoardAnim b = Add<BoardAnim>(((BoardManager.Board)i).ToString(), canvas.transform);
             b.dontHideOther = i == (int)BoardManager.Board.exit || i == (int)BoardManager.Board.pause || i == (int)BoardManager.Board.rateMe;
-            GuiAnim panel = Add<GuiAnim>(b.name + " panel", b.transform);
+            GuiAnim panel = Add<GuiAnim>(b.name + "Panel", b.transform);
             panel.hiddenPosition = new Vector3(0f, -2000f, 0f);
-            GuiRectAnim controls = Add<GuiRectAnim>(b.name + " controls", b.transform);
+            GuiRectAnim controls = Add<GuiRectAnim>(b.name + "Controls", b.transform);
             controls.hiddenPosition = new Vector3(0f, -400f, 0f);
             b.guiAnims = new[] { panel };
             b.guiRectAnims = new GuiRectAnim[0];
@@ -88,48 +88,48 @@ public static class MainScene
         Transform hud = Obj("HUD", canvas.transform).transform;
         MissionsBoardController missionsBoard = Add<MissionsBoardController>("MissionsBoardController");
         missionsBoard.diamondsText = NewText("Diamonds", hud);
-        missionsBoard.playerLevelText = NewText("Player level", hud);
-        missionsBoard.uncollectedCountObj = Obj("Uncollected missions", hud);
-        missionsBoard.uncollectedCountText = NewText("Uncollected missions count", missionsBoard.uncollectedCountObj.transform);
-        missionsBoard.notificationObj = Obj("Mission notification", hud);
-        missionsBoard.notificationText = NewText("Mission notification text", missionsBoard.notificationObj.transform);
+        missionsBoard.playerLevelText = NewText("PlayerLevel", hud);
+        missionsBoard.uncollectedCountObj = Obj("UncollectedMissions", hud);
+        missionsBoard.uncollectedCountText = NewText("UncollectedMissionsCount", missionsBoard.uncollectedCountObj.transform);
+        missionsBoard.notificationObj = Obj("MissionNotification", hud);
+        missionsBoard.notificationText = NewText("MissionNotificationText", missionsBoard.notificationObj.transform);
         missionsBoard.notificationObj.SetActive(false);
         Transform missions = board[(int)BoardManager.Board.missions];
         missionsBoard.chestObj = Obj("Chest", missions);
-        missionsBoard.openChestParticlesTransform = Obj("Chest particles", missions).transform;
+        missionsBoard.openChestParticlesTransform = Obj("ChestParticles", missions).transform;
         missionsBoard.missionFrames = Many(4, i => NewMissionFrame("Mission", missions, i));
-        missionsBoard.gameOverMissionFrames = Many(4, i => NewMissionFrame("Game over mission", board[(int)BoardManager.Board.gameOver], i));
+        missionsBoard.gameOverMissionFrames = Many(4, i => NewMissionFrame("GameOverMission", board[(int)BoardManager.Board.gameOver], i));
         Add<MissionsManager>("MissionsManager").missionBoardController = missionsBoard;
 
         GameOverBoard gameOverBoard = Add<GameOverBoard>("GameOverBoard", board[(int)BoardManager.Board.gameOver]);
-        gameOverBoard.levelNameText = NewText("Game over level", gameOverBoard.transform);
-        gameOverBoard.progressText = NewText("Game over progress", gameOverBoard.transform);
+        gameOverBoard.levelNameText = NewText("GameOverLevel", gameOverBoard.transform);
+        gameOverBoard.progressText = NewText("GameOverProgress", gameOverBoard.transform);
         boardManager.gameOverBoard = gameOverBoard;
 
         EnergyManager energy = Add<EnergyManager>("EnergyManager");
         energy.energyText = NewText("Energy", board[(int)BoardManager.Board.energy]);
-        Add<DiamondShopController>("DiamondShopController").diamondsText = NewText("Diamond shop diamonds", board[(int)BoardManager.Board.diamondShop]);
+        Add<DiamondShopController>("DiamondShopController").diamondsText = NewText("DiamondShopDiamonds", board[(int)BoardManager.Board.diamondShop]);
 
         SettingsDebug settingsDebug = Add<SettingsDebug>("SettingsDebug", board[(int)BoardManager.Board.settings]);
-        settingsDebug.popupObj = Obj("Clear prefs popup", settingsDebug.transform);
-        NewText("Clear prefs question", settingsDebug.popupObj.transform, "Delete all saved data?");
+        settingsDebug.popupObj = Obj("ClearPrefsPopup", settingsDebug.transform);
+        NewText("ClearPrefsQuestion", settingsDebug.popupObj.transform, "Delete all saved data?");
         settingsDebug.prefsClearedObj = Obj("Prefs cleared", settingsDebug.transform);
-        NewText("Prefs cleared text", settingsDebug.prefsClearedObj.transform, "Prefs cleared");
-        settingsDebug.enableDisableGUIButtonText = NewText("GUI button", settingsDebug.transform, "GUI: on");
+        NewText("PrefsClearedText", settingsDebug.prefsClearedObj.transform, "Prefs cleared");
+        settingsDebug.enableDisableGUIButtonText = NewText("GUIButton", settingsDebug.transform, "GUI: on");
         Add<Settings>("Settings").settingsDebug = settingsDebug;
 
         GameplayBoardController gameplayBoard = Add<GameplayBoardController>("GameplayBoardController");
         gameplayBoard.startPanel = Obj("Tap to start", board[(int)BoardManager.Board.gameplay]);
-        NewText("Tap to start text", gameplayBoard.startPanel.transform, "Tap to start");
-        gameplayBoard.gameplayPanel = Obj("Gameplay panel", board[(int)BoardManager.Board.gameplay]);
-        Add<GameplayProgressController>("GameplayProgressController").markers = Many(3, i => Obj("Progress marker " + i, gameplayBoard.gameplayPanel.transform));
+        NewText("TapToStartText", gameplayBoard.startPanel.transform, "Tap to start");
+        gameplayBoard.gameplayPanel = Obj("GameplayPanel", board[(int)BoardManager.Board.gameplay]);
+        Add<GameplayProgressController>("GameplayProgressController").markers = Many(3, i => Obj("ProgressMarker" + i, gameplayBoard.gameplayPanel.transform));
 
         ShopTutorialController shopTutorial = Add<ShopTutorialController>("ShopTutorialController", board[(int)BoardManager.Board.shopTutorial]);
-        shopTutorial.ballsObj = Obj("Balls tutorial", shopTutorial.transform);
-        NewText("Balls tutorial text", shopTutorial.ballsObj.transform, "Unlock new balls in the shop!");
-        shopTutorial.hatsObj = Obj("Hats tutorial", shopTutorial.transform);
-        NewText("Hats tutorial text", shopTutorial.hatsObj.transform, "Unlock new hats in the shop!");
-        shopTutorial.shopCounterNotificationTxt = NewText("Shop counter", shopTutorial.transform);
+        shopTutorial.ballsObj = Obj("BallsTutorial", shopTutorial.transform);
+        NewText("BallsTutorialText", shopTutorial.ballsObj.transform, "Unlock new balls in the shop!");
+        shopTutorial.hatsObj = Obj("HatsTutorial", shopTutorial.transform);
+        NewText("HatsTutorialText", shopTutorial.hatsObj.transform, "Unlock new hats in the shop!");
+        shopTutorial.shopCounterNotificationTxt = NewText("ShopCounter", shopTutorial.transform);
 
         GameManager gameManager = Add<GameManager>("GameManager");
         gameManager.shopTutorialController = shopTutorial;
@@ -165,7 +165,7 @@ public static class MainScene
 
         SceneLookManager look = Add<SceneLookManager>("SceneLookManager");
         look.defaultBrickMaterial = new Material(Shader.Find("Bricks/Default")) { name = "Brick" };
-        look.disabledBrickMaterial = new Material(Shader.Find("Bricks/Default")) { name = "Disabled brick" };
+        look.disabledBrickMaterial = new Material(Shader.Find("Bricks/Default")) { name = "DisabledBrick" };
         look.bgCamera = Add<Camera>("BgCamera");
 
         Add<PlayerMovingTowards>("Player");
@@ -180,20 +180,20 @@ public static class MainScene
 
         ParticlesManager particles = Add<ParticlesManager>("ParticlesManager");
         particles.particles = Add<ParticleSystem>("Particles");
-        particles.diamondsParticles = Add<ParticleSystem>("Diamonds particles");
+        particles.diamondsParticles = Add<ParticleSystem>("DiamondsParticles");
         particles.diamondsAnimTarget = missionsBoard.diamondsText.transform;
 
         FadePlaneAndLoadingInfoControler fade = Add<FadePlaneAndLoadingInfoControler>("FadePlaneAndLoadingInfoControler");
-        fade.plane = Add<SpriteRenderer>("Fade plane");
+        fade.plane = Add<SpriteRenderer>("FadePlane");
         fade.plane.color = new Color(0f, 0f, 0f, 0f);
         fade.plane.enabled = false;
-        fade.progressBarObj = Obj("Loading bar", canvas.transform);
-        fade.progressBar = Obj("Loading bar fill", fade.progressBarObj.transform).transform;
+        fade.progressBarObj = Obj("LoadingBar", canvas.transform);
+        fade.progressBar = Obj("LoadingBarFill", fade.progressBarObj.transform).transform;
         fade.progressBarObj.SetActive(false);
 
         LevelSelectBoardController levelSelect = Add<LevelSelectBoardController>("LevelSelectBoardController");
-        levelSelect.whole3DObject = Obj("Level select 3D", null);
-        levelSelect.whole3DMaterial = new Material(Shader.Find("Menu/Levels")) { name = "Level select" };
+        levelSelect.whole3DObject = Obj("LevelSelect3D", null);
+        levelSelect.whole3DMaterial = new Material(Shader.Find("Menu/Levels")) { name = "LevelSelect" };
 
         // Background particles: one a level for sprites and scales.
         BgParticlesManager bg = Add<BgParticlesManager>("BgParticlesManager");
@@ -204,43 +204,43 @@ public static class MainScene
         bg.fromPos = new Vector2(-5f, -3f);
         bg.toPos = new Vector2(5f, 3f);
         bg.gameplayCamera = cameraMove.gameCamera;
-        bg.bgWhitePlaneRend = Add<SpriteRenderer>("Bg white plane");
-        bg.sprites = Many(LevelNames.Length, i => new Sprite { name = LevelNames[i] + " particle" });
+        bg.bgWhitePlaneRend = Add<SpriteRenderer>("BgWhitePlane");
+        bg.sprites = Many(LevelNames.Length, i => new Sprite { name = LevelNames[i] + "Particle" });
         bg.minScales = Many(LevelNames.Length, i => 0.5f + 0.1f * i);
         bg.maxScales = Many(LevelNames.Length, i => 1f + 0.2f * i);
 
         // The shop: its camera, two scrollers (30 balls, 23 hats), previews and buttons.
         Transform shopBoard = board[(int)BoardManager.Board.shop];
         Shop shop = Add<Shop>("Shop");
-        shop.cameraTrans = Add<Camera>("Shop camera").transform;
+        shop.cameraTrans = Add<Camera>("ShopCamera").transform;
         shop.cameraTrans.localPosition = new Vector3(0f, 0f, -10f);
         shop.cameraHidePos = new Vector3(0f, 10f, -10f);
         shop.scrollers = new[] { 30, 23 }.Select((count, s) =>
         {
-            Scroller scroller = Add<Scroller>(s == 0 ? "Balls scroller" : "Hats scroller", shop.transform);
+            Scroller scroller = Add<Scroller>(s == 0 ? "BallsScroller" : "HatsScroller", shop.transform);
             scroller.itemsCount = count;
             scroller.pozycje = Many(count, i => 1.5f * i);
             return scroller;
         }).ToArray();
-        shop.buttonHighlights = new[] { Add<GuiRectAnim>("Balls tab highlight", shopBoard), Add<GuiRectAnim>("Hats tab highlight", shopBoard) };
-        shop.dotsForSlider = new[] { Obj("Balls dots", shopBoard), Obj("Hats dots", shopBoard) };
-        Texture2D[] ballTextures = Many(30, i => new Texture2D(64, 64) { name = "ball " + i });
-        shop.shopPlayerPreview = NewPreview("Shop preview", shop.transform, ballTextures);
-        shop.menuPlayerPreview = NewPreview("Menu preview", board[(int)BoardManager.Board.levelSelect], ballTextures);
-        shop.previewParentAnim = Add<GuiAnim>("Preview parent", shop.transform);
-        shop.slidersBg = Add<GuiImageAnim>("Sliders background", shopBoard);
+        shop.buttonHighlights = new[] { Add<GuiRectAnim>("BallsTabHighlight", shopBoard), Add<GuiRectAnim>("HatsTabHighlight", shopBoard) };
+        shop.dotsForSlider = new[] { Obj("BallsDots", shopBoard), Obj("HatsDots", shopBoard) };
+        Texture2D[] ballTextures = Many(30, i => new Texture2D(64, 64) { name = "Ball" + i });
+        shop.shopPlayerPreview = NewPreview("ShopPreview", shop.transform, ballTextures);
+        shop.menuPlayerPreview = NewPreview("MenuPreview", board[(int)BoardManager.Board.levelSelect], ballTextures);
+        shop.previewParentAnim = Add<GuiAnim>("PreviewParent", shop.transform);
+        shop.slidersBg = Add<GuiImageAnim>("SlidersBackground", shopBoard);
         shop.slidersBg.image = shop.slidersBg.gameObject.AddComponent<Image>();
-        shop.buttonUnlock = Add<GuiRectAnim>("Unlock button", shopBoard);
-        shop.buttonEquip = Add<GuiRectAnim>("Equip button", shopBoard);
-        shop.buttonUnequip = Add<GuiRectAnim>("Unequip button", shopBoard);
+        shop.buttonUnlock = Add<GuiRectAnim>("UnlockButton", shopBoard);
+        shop.buttonEquip = Add<GuiRectAnim>("EquipButton", shopBoard);
+        shop.buttonUnequip = Add<GuiRectAnim>("UnequipButton", shopBoard);
         shop.hat = Add<RotateHat>("Hat", shop.shopPlayerPreview.transform);
-        shop.objectName = NewText("Item name", shopBoard);
-        shop.objectPrice = NewText("Item price", shopBoard);
-        shop.unlockParticleTransform = Obj("Unlock particles", shop.transform).transform;
-        shop.mainPreviewPaddle = Add<SpriteColorAnim>("Preview lock paddle", shop.transform);
+        shop.objectName = NewText("ItemName", shopBoard);
+        shop.objectPrice = NewText("ItemPrice", shopBoard);
+        shop.unlockParticleTransform = Obj("UnlockParticles", shop.transform).transform;
+        shop.mainPreviewPaddle = Add<SpriteColorAnim>("PreviewLockPaddle", shop.transform);
         shop.mainPreviewPaddle.sprite = shop.mainPreviewPaddle.gameObject.AddComponent<SpriteRenderer>();
-        shop.scrollerPaddle = Obj("Lock paddle", shop.transform);
-        shop.invisibleUnlockButton = Obj("Invisible unlock button", shopBoard);
+        shop.scrollerPaddle = Obj("LockPaddle", shop.transform);
+        shop.invisibleUnlockButton = Obj("InvisibleUnlockButton", shopBoard);
         boardManager.shop = shop;
     }
 }

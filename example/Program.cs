@@ -18,8 +18,17 @@ public static class Program
         Commands.RunSeconds(1f);
 
         string line;
-        while ((line = Console.ReadLine()) != null && Commands.Execute(line))
+        while ((line = Console.ReadLine()) != null)
         {
+            try
+            {
+                if (!Commands.Execute(line))
+                    break;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("error: " + e.Message);
+            }
         }
     }
 }

@@ -844,7 +844,7 @@ public class Shop : MonoBehaviour
         SoundManager.Instance.Play (SoundManager.Sound.switchShopState);
 
         //hat slider can stay where is is
-        if (!IsObjectUnlocked (GetBallIDFromIndex (scrollers[1].GetTargetIndex ())))
+        if (!IsObjectUnlocked (scrollers[1].GetTargetIndex ()))
         {
             scrollers[1].SetSliderPosImmediately (equippedHatID);
         }
@@ -865,7 +865,7 @@ public class Shop : MonoBehaviour
         SoundManager.Instance.Play (SoundManager.Sound.switchShopState);
 
         //ball slider can stay where is is
-        if (!IsObjectUnlocked (GetBallIDFromIndex (scrollers[0].GetTargetIndex ())))
+        if (!IsObjectUnlocked (scrollers[0].GetTargetIndex ()))
         {
             scrollers[0].SetSliderPosImmediately (equippedBallID);
         }
