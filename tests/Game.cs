@@ -20,7 +20,7 @@ public static class Game
         GameManager.blockButtons = false;
         LevelSelectBoardController.ignoreStartGameButton = false;
         SettingsDebug.disableGUI = false;
-        string prefs = Path.Combine(Path.GetTempPath(), "game-tests-playerprefs.txt");
+        string prefs = Path.Combine(Path.GetTempPath(), "game-tests-playerprefs-" + Environment.ProcessId + ".txt");
         if (!keepPrefs)
             File.Delete(prefs);
         PlayerPrefs.FilePath = prefs;
