@@ -32,7 +32,10 @@ public class MissionsBoardController : MonoBehaviour
         }
     }
 
-    public void UpdateBoard(bool show)
+    /// <summary>
+    /// updateIcons: also the missions icons, as when the board is shown.
+    /// </summary>
+    public void UpdateBoard(bool updateIcons)
     {
         MissionsManager missionsManager = MissionsManager.Instance;
 
@@ -44,6 +47,9 @@ public class MissionsBoardController : MonoBehaviour
 
         diamondsText.text = Diamonds.ToString("N0");
         playerLevelText.text = missionsManager.PlayerLevel.ToString();
+
+        if (updateIcons)
+            UpdateMissionsIcons();
     }
 
     /// <summary>

@@ -454,7 +454,7 @@ public class MissionsManager : MonoBehaviour {
 		if(needToSave)
 		{
 			SaveMissionsData();
-			GameDataManager.SetInt(GameDataManager.PrefsType.exp, experiencePoints);
+			GameDataManager.SetInt(GameDataManager.PrefsType.exp, ExperiencePoints);
 
 			// When the last mission completes, the chest flag is stored so the chest survives a
 			// restart.
@@ -492,7 +492,7 @@ public class MissionsManager : MonoBehaviour {
 		if(needToSave)
 		{
 			SaveMissionsData();
-			GameDataManager.SetInt(GameDataManager.PrefsType.exp, experiencePoints);
+			GameDataManager.SetInt(GameDataManager.PrefsType.exp, ExperiencePoints);
 			
 			if(AllMissionsAreDone)
 			{
@@ -945,7 +945,7 @@ public class MissionsManager : MonoBehaviour {
 		currentActiveMissions[missionToUnlockByVideoAd].isSkipped = true;
 		EventManager.TrackGAEvent(EventManager.GAEventType.MissionSystem_skip, currentActiveMissions[missionToUnlockByVideoAd].type, currentActiveMissions[missionToUnlockByVideoAd].triggerValue, currentActiveMissions[missionToUnlockByVideoAd].levelID);
 		ExponeaManager.Instance.TrackMissionEvent(currentActiveMissions[missionToUnlockByVideoAd].type.ToString(), currentActiveMissions[missionToUnlockByVideoAd].GetDescription(), currentActiveMissions[missionToUnlockByVideoAd].triggerValue, LevelManager.Instance.GetLevelName(currentActiveMissions[missionToUnlockByVideoAd].levelID), currentActiveMissions[missionToUnlockByVideoAd].reward, ExponeaManager.MissionActionType.skip);
-		GameDataManager.SetInt(GameDataManager.PrefsType.exp, experiencePoints);
+		GameDataManager.SetInt(GameDataManager.PrefsType.exp, ExperiencePoints);
 		if(AllMissionsAreDone)
 		{
 			GameDataManager.SetInt(GameDataManager.PrefsType.chestToOpen, 1);
