@@ -735,8 +735,6 @@ public class Shop : MonoBehaviour
 
         previewParentAnim.Show ();
 
-        UpdateBoard ();
-
         // This skip applies to one Show only.
         if (dontMoveSlidersOnShow)
         {
@@ -750,6 +748,8 @@ public class Shop : MonoBehaviour
             shopPlayerPreview.SetBallPreview (GetBallIndexFromID (equippedBallID), true);
             shopPlayerPreview.SetHatPreview (GetHatIndexFromID (equippedHatID) - 1);
         }
+
+        UpdateBoard ();
 
         if (PluginManager.IsPluginManagerReady)
         {
