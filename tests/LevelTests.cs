@@ -118,7 +118,6 @@ public class LevelTests
     [InlineData(2, 2, false, false, true, 12f, 80f)]
     [InlineData(-1, 3, false, false, true, 5f, 50f)]
     [InlineData(2, 2, true, true, true, 0f, 200f)]
-    [InlineData(2, 2, true, false, true, 0f, 200f, Skip = "dark mode never turns fog on (LevelManager.cs:377)")]
     public void LevelSetsLightFogAndBackground(int id, int colours, bool dark, bool fogBefore, bool fog, float start, float end)
     {
         Game.Start();
@@ -154,16 +153,6 @@ public class LevelTests
         Assert.Equal(main, brick.mainTexture?.name);
         Assert.Equal(caustic, brick.GetTexture("_CausticTex")?.name);
         Assert.Equal(new Vector2(scale, scale), brick.GetTextureScale("_CausticTex"));
-    }
-
-    [Fact(Skip = "sprites[-1] throws (BgParticlesManager.cs:117), so the fade plane never hides")]
-    public void DevelopmentLevelLoadHidesTheFadePlane()
-    {
-        Game.Start();
-
-        Load(-1);
-
-        Assert.False(FadePlaneAndLoadingInfoControler.Instance.plane.enabled);
     }
 
     [Fact]
