@@ -20,11 +20,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         {
             return value.value;
         }
-
-        public override string ToString()
-        {
-            return value.ToString();
-        }
     }
 
     public struct ObscuredFloat
