@@ -221,19 +221,14 @@ public class ShopTests
         Assert.Equal((name, price), ball ? (Shop.CurrentBallName(), Shop.TotalSpendForBalls()) : (Shop.CurrentHatName(), Shop.TotalSpendForHats()));
     }
 
-    static void BrowseLockedItemsAndSwitchBack()
+    [Fact]
+    public void SwitchingTabsReturnsSliderFromLockedItemToEquippedOne()
     {
         StartWith("ballUnlocked13=1", "hatUnlocked13=1", "equippedBallID=13");
         Open(Enumerable.Repeat("call Shop ScrollLeftButton", 10).Append("wait 1.5").ToArray());
         Assert.Equal(3, Balls.GetTargetIndex());
         Game.Run("call Shop ShowHatsShop", "wait 2.5", "call Shop ScrollRightButton", "call Shop ScrollRightButton",
             "call Shop ScrollRightButton", "wait 1.5", "call Shop ShowBallsShop", "wait 2.5");
-    }
-
-    [Fact]
-    public void SwitchingTabsReturnsSliderFromLockedItemToEquippedOne()
-    {
-        BrowseLockedItemsAndSwitchBack();
 
         Assert.Equal(new[] { 13, 0 }, new[] { Balls.GetTargetIndex(), Hats.GetTargetIndex() });
         Assert.Equal("Hypno Ball", Shop.objectName.text);
