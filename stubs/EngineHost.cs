@@ -37,7 +37,6 @@ namespace UnityEngine
             {
                 loadingScene = false;
             }
-            SceneManager.MarkLoaded(sceneName);
             foreach (GameObject go in objects.ToArray())
             {
                 if (go.activeInHierarchy)

@@ -71,7 +71,7 @@ namespace UnityEngine
                 {
                     int eq = line.IndexOf('=');
                     if (eq > 0)
-                        values[line.Substring(0, eq)] = line.Substring(eq + 1).Replace("\\n", "\n").Replace("\\\\", "\\");
+                        values[line.Substring(0, eq)] = line.Substring(eq + 1);
                 }
             }
             return values;
@@ -79,7 +79,7 @@ namespace UnityEngine
 
         static void Save()
         {
-            File.WriteAllLines(filePath, values.OrderBy(p => p.Key).Select(p => p.Key + "=" + p.Value.Replace("\\", "\\\\").Replace("\n", "\\n")));
+            File.WriteAllLines(filePath, values.OrderBy(p => p.Key).Select(p => p.Key + "=" + p.Value));
         }
     }
 }

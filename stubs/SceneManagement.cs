@@ -18,26 +18,16 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single = 0,
         Additive = 1
-    }
-
-    public struct Scene
-    {
-        public string name;
-        public bool isLoaded;
     }
 
     public static class SceneManager
     {
-        static readonly List<string> loaded = new List<string>();
         static readonly List<AsyncOperation> operations = new List<AsyncOperation>();
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             Debug.Log("[SceneManager] loading scene " + sceneName + " (" + mode + ")");
-            if (mode == LoadSceneMode.Single)
-                loaded.Clear();
             return Begin(sceneName, true);
         }
 
@@ -47,21 +37,11 @@ namespace UnityEngine.SceneManagement
             return Begin(sceneName, false);
         }
 
-        public static Scene GetSceneByName(string name)
-        {
-            return new Scene { name = name, isLoaded = loaded.Contains(name) };
-        }
-
         static AsyncOperation Begin(string sceneName, bool load)
         {
             var op = new AsyncOperation { sceneName = sceneName, load = load };
             operations.Add(op);
             return op;
-        }
-
-        internal static void MarkLoaded(string sceneName)
-        {
-            loaded.Add(sceneName);
         }
 
         // Progress rises by 0.3 a frame up to 0.9, as Unity reports it, then the operation is done.
@@ -77,17 +57,12 @@ namespace UnityEngine.SceneManagement
                 op.progress = 1f;
                 op.isDone = true;
                 operations.Remove(op);
-                if (op.load)
-                    loaded.Add(op.sceneName);
-                else
-                    loaded.Remove(op.sceneName);
                 Debug.Log("[SceneManager] scene " + op.sceneName + (op.load ? " loaded" : " unloaded"));
             }
         }
 
         internal static void Reset()
         {
-            loaded.Clear();
             operations.Clear();
         }
     }

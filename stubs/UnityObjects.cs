@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -53,25 +52,14 @@ namespace UnityEngine
             if (!obj)
                 return;
 
-            if (obj is GameObject go)
-            {
-                foreach (Transform child in go.transform.children.ToArray())
-                    Destroy(child.gameObject);
-                foreach (Component c in go.components)
-                    c.destroyed = true;
-                go.destroyed = true;
-                EngineHost.objects.Remove(go);
-                go.transform.SetParent(null);
-            }
-            else if (obj is Component comp)
-            {
-                comp.gameObject.components.Remove(comp);
-                comp.destroyed = true;
-            }
-            else
-            {
-                obj.destroyed = true;
-            }
+            var go = (GameObject)obj;
+            foreach (Transform child in go.transform.children.ToArray())
+                Destroy(child.gameObject);
+            foreach (Component c in go.components)
+                c.destroyed = true;
+            go.destroyed = true;
+            EngineHost.objects.Remove(go);
+            go.transform.SetParent(null);
         }
 
         public static Object FindObjectOfType(Type type)
@@ -110,40 +98,13 @@ namespace UnityEngine
             return (T)FindObjectOfType(typeof(T));
         }
 
+        // Copies a game object with its components' fields; the copy's scripts are woken anew.
         public static T Instantiate<T>(T original) where T : Object
         {
-            var map = new Dictionary<Object, Object>();
-            GameObject source = original is Component c ? c.gameObject : original as GameObject;
-            GameObject clone = Clone(source, source.transform.parent, map, source.name + "(Clone)");
-
-            // References inside the copied hierarchy are pointed at the copies, as Unity does.
-            foreach (Object copy in map.Values)
-            {
-                if (!(copy is MonoBehaviour))
-                    continue;
-                for (Type t = copy.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-                {
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    {
-                        if (f.GetValue(copy) is Object value && map.TryGetValue(value, out Object mapped))
-                            f.SetValue(copy, mapped);
-                    }
-                }
-            }
-
-            if (clone.activeInHierarchy)
-                EngineHost.AwakeHierarchy(clone);
-
-            return (T)map[original];
-        }
-
-        static GameObject Clone(GameObject source, Transform parent, Dictionary<Object, Object> map, string name)
-        {
-            var clone = new GameObject(name);
+            var source = original as GameObject;
+            var clone = new GameObject(source.name + "(Clone)");
             clone.activeSelf = source.activeSelf;
-            map[source] = clone;
-            map[source.transform] = clone.transform;
-            clone.transform.SetParent(parent);
+            clone.transform.SetParent(source.transform.parent);
             clone.transform.localPosition = source.transform.localPosition;
             clone.transform.localRotation = source.transform.localRotation;
             clone.transform.localScale = source.transform.localScale;
@@ -160,13 +121,12 @@ namespace UnityEngine
                     mb.started = false;
                 }
                 clone.components.Add(copy);
-                map[c] = copy;
             }
 
-            foreach (Transform child in source.transform.children.ToArray())
-                Clone(child.gameObject, clone.transform, map, child.gameObject.name);
+            if (clone.activeInHierarchy)
+                EngineHost.AwakeHierarchy(clone);
 
-            return clone;
+            return clone as T;
         }
     }
 

@@ -119,11 +119,6 @@ namespace UnityEngine
     {
         static System.Random generator = new System.Random();
 
-        public static void InitState(int seed)
-        {
-            generator = new System.Random(seed);
-        }
-
         /// <summary>Upper bound excluded.</summary>
         public static int Range(int minInclusive, int maxExclusive)
         {

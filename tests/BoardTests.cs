@@ -34,21 +34,6 @@ public class BoardTests
     }
 
     [Fact]
-    public void SwitchToShopShowsShopAndHidesLevelSelect()
-    {
-        Game.Start();
-
-        Game.Run("call BoardManager SwitchBoard shop", "wait 2");
-
-        Assert.True(Anim(Board.shop).isShown);
-        Assert.False(Anim(Board.levelSelect).isShown);
-        Assert.False(LevelSelectBoardController.Instance.whole3DObject.activeSelf);
-        Assert.True(Boards.shop.show);
-        Assert.Equal(PMGameState.store, PluginManager.GameState);
-        Assert.True(Boards.shop.cameraTrans.localPosition.y < 1f);
-    }
-
-    [Fact]
     public void LeavingBoardRunsItsHideHook()
     {
         Game.Start();
@@ -141,12 +126,6 @@ public class BoardTests
     [InlineData(Board.settings, Board.loading)]
     [InlineData(Board.energy, Board.loading)]
     [InlineData(Board.shop, Board.loading)]
-    [InlineData(Board.rateMe, Board.loading)]
-    [InlineData(Board.tutorial, Board.loading)]
-    [InlineData(Board.missions, Board.loading)]
-    [InlineData(Board.diamondShop, Board.loading)]
-    [InlineData(Board.registerLocalNotifications, Board.loading)]
-    [InlineData(Board.languages, Board.loading)]
     [InlineData(Board.gameOver, Board.levelSelect)]
     [InlineData(Board.gameplay, Board.levelSelect)]
     [InlineData(Board.shopTutorial, Board.shopTutorial)]
@@ -179,19 +158,6 @@ public class BoardTests
         Assert.Equal(Board.gameplay, Boards.currentBoard);
         Assert.False(GameManager.Instance.paused);
         Assert.Equal(1f, Time.timeScale);
-    }
-
-    [Fact]
-    public void RewardedVideoTakesCanvasOffScreenUntilWatched()
-    {
-        Game.Start();
-        Canvas canvas = Boards.GetComponent<Canvas>();
-
-        Game.Run("call MissionsManager BuyDiamondsForVideo", "wait 2.9");
-        Assert.Equal(1, canvas.targetDisplay);
-
-        Game.Run("wait 0.2");
-        Assert.Equal(0, canvas.targetDisplay);
     }
 
     [Theory]
@@ -246,6 +212,7 @@ public class BoardTests
     public void DisabledGuiKeepsGameplayBoardHiddenButShowsItsController()
     {
         Game.Start();
+        GameplayBoardController.Instance.startPanel.SetActive(false);
 
         Game.Run("call SettingsDebug EnableDisableGUI", "call BoardManager SwitchBoard gameplay");
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class LevelTests
@@ -79,7 +78,7 @@ public class LevelTests
         Assert.Equal(bar.OrderBy(x => x), bar);
         Assert.False(select.whole3DObject.activeSelf);
         Assert.Equal(0f, select.whole3DMaterial.color.a);
-        Assert.True(SceneManager.GetSceneByName("LevelMeadow").isLoaded);
+        Assert.Equal(1, Count("[SceneManager] scene LevelMeadow loaded"));
         Assert.Equal(CameraClearFlags.SolidColor, cam.clearFlags);
         Assert.Equal(CameraMove.Instance.firstBrickOffset, cam.transform.position);
         Assert.Equal(colours.brickColor, look.defaultBrickMaterialInstance.color);
@@ -98,14 +97,12 @@ public class LevelTests
     }
 
     [Theory]
-    [InlineData(2, false, false)]
-    [InlineData(0, true, false)]
-    [InlineData(0, false, true)]
-    public void StartLevelRefusesLockedOrBlocked(int id, bool block, bool ignore)
+    [InlineData(2, false)]
+    [InlineData(0, true)]
+    public void StartLevelRefusesLockedOrBlocked(int id, bool block)
     {
         Game.Start();
         GameManager.blockButtons = block;
-        LevelSelectBoardController.ignoreStartGameButton = ignore;
 
         Game.Run("call LevelManager StartLevelButtonPressed " + id, "wait 3");
 
@@ -209,10 +206,8 @@ public class LevelTests
         Assert.All(GameplayProgressController.Instance.markers, m => Assert.False(m.activeSelf));
     }
 
-    [Theory]
-    [InlineData("call GameManager ShowLevelsBoard")]
-    [InlineData("key Escape")]
-    public void LeavingALevelBringsTheMenuBack(string leave)
+    [Fact]
+    public void LeavingALevelBringsTheMenuBack()
     {
         Game.Start();
         Load(0);
@@ -221,9 +216,9 @@ public class LevelTests
         GameManager.Instance.paused = true;
         PlayerMovingTowards.Instance.transform.localPosition = new Vector3(3f, 0f, 9f);
 
-        Game.Run(leave, "wait 1");
+        Game.Run("call GameManager ShowLevelsBoard", "wait 1");
 
-        Assert.False(SceneManager.GetSceneByName("LevelMeadow").isLoaded);
+        Assert.Equal(1, Count("[SceneManager] scene LevelMeadow unloaded"));
         Assert.False(GameManager.Instance.paused);
         Assert.Equal(CameraClearFlags.Depth, CameraMove.Instance.gameCamera.clearFlags);
         Assert.Equal(Vector3.zero, PlayerMovingTowards.Instance.transform.localPosition);

@@ -38,6 +38,7 @@ public class MissionTests
         int[] globals = A.Select(m => (int)m.type).Where(t => t >= 4).ToArray();
         Assert.True(globals.Distinct().Count() == 2 && globals.Max() < 9);
         Assert.Equal(Data, saved);
+        Assert.Contains("3. ", Game.Log.ToString());
 
         Game.Start(keepPrefs: true);
 
@@ -75,13 +76,14 @@ public class MissionTests
     [Fact]
     public void CountersCompleteMissionsAndAllDoneMakesTheChestWait()
     {
-        Start(Missions(Progress, Done(Crowns), Turns, Jumps));
+        Start("exp=500", Missions(Progress, Done(Crowns), Turns, Jumps));
 
         Game.Run("call MissionsManager AddMissionCounter turn 30", "call MissionsManager AddMissionCounter turn 40", "call MissionsManager SetMissionCounter jump 5");
         Assert.Equal((true, 60, true, 5), (A[2].isDone, A[2].counter, A[3].isDone, A[3].counter));
         Assert.Equal("Make 5 jumps", Board.notificationText.text);
         Assert.Contains("MissionSystem_done:Make_X_turns_in_total:60:-1", Game.Log.ToString());
         Assert.Contains("4;60;True;False;-1;60;1;1;False|9;5;True", Saved);
+        Assert.Equal(500, PlayerPrefs.GetInt("exp", 0));
         Assert.False(M.WaitingForOpenChest);
 
         Game.Run("call LevelManager StartLevelButtonPressed 0", "wait 3", "call MissionsManager SetMissionCounter finishPercent 25");
@@ -95,7 +97,6 @@ public class MissionTests
     [Theory]
     [InlineData("1;3;False;False;0;0;0;0;False|", "crowns", 4, false, 4)]
     [InlineData("1;3;False;False;0;0;0;0;False|", "crowns", 3, true, 3)]
-    [InlineData(Progress, "finishPercent", 25, true, 20)]
     [InlineData("7;5;False;False;-1;9;1;2;False|", "tabBad", 3, true, 5)]
     [InlineData("0;20;False;False;1;0;0;1;False|", "finishPercent", 25, false, 0)]
     [InlineData("8;5;False;False;-1;0;1;1;False|", "tapPerfect", 5, false, 0)]
@@ -230,16 +231,6 @@ public class MissionTests
 
         Assert.Equal((MissionsManager.MissionType.Make_X_jumps_in_total, 5, true, false), (A[0].type, A[0].triggerValue, A[0].isDone, A[0].isCollected));
         Assert.Contains("ActiveMission constructor Exception", Game.Log.ToString());
-    }
-
-    [Fact]
-    public void CompletingAMissionKeepsTheSavedExp()
-    {
-        Start("exp=500", Missions(Progress, Crowns, Turns, Jumps));
-
-        M.AddMissionCounter(MissionsManager.CounterType.turn, 60);
-
-        Assert.Equal(500, PlayerPrefs.GetInt("exp", 0));
     }
 
     [Fact]

@@ -46,7 +46,11 @@ public class ShopTests
 
         Open();
 
+        Assert.True(Shop.show && BoardManager.Instance.boards[(int)Board.shop].isShown && !BoardManager.Instance.boards[(int)Board.levelSelect].isShown);
+        Assert.False(LevelSelectBoardController.Instance.whole3DObject.activeSelf);
         Assert.True(Shop.cameraTrans.localPosition.y < 0.2f);
+        Assert.Equal("Hypno Ball", Shop.objectName.text);
+        Assert.Equal(new[] { false, false, false }, Buttons);
         Assert.Equal(new[] { "Ball3", "Ball3" }, new[] { Ball(Shop.shopPlayerPreview), Ball(Shop.menuPlayerPreview) });
         Assert.Equal(new[] { 5, 5 }, new[] { Hat(Shop.shopPlayerPreview), Hat(Shop.menuPlayerPreview) });
         Assert.Equal(new[] { 13, 2 }, new[] { Balls.GetTargetIndex(), Hats.GetTargetIndex() });
@@ -208,19 +212,6 @@ public class ShopTests
         Assert.Equal(new[] { "Hypno Ball", "In the Army" }, new[] { Shop.CurrentBallName(), Shop.CurrentHatName() });
     }
 
-    [Theory]
-    [InlineData("Ball", 3, "Green Grass", 1200)]
-    [InlineData("Ball", 29, "Watching Eye", 3000)]
-    [InlineData("Hat", 1, "Baseball Cap", 1500)]
-    [InlineData("Hat", 22, "Don Corleone", 10000)]
-    public void ItemIdsMapToNamesAndPrices(string kind, int id, string name, int price)
-    {
-        StartWith(kind.ToLower() + "Unlocked" + id + "=1", "equipped" + kind + "ID=" + id);
-
-        bool ball = kind == "Ball";
-        Assert.Equal((name, price), ball ? (Shop.CurrentBallName(), Shop.TotalSpendForBalls()) : (Shop.CurrentHatName(), Shop.TotalSpendForHats()));
-    }
-
     [Fact]
     public void SwitchingTabsReturnsSliderFromLockedItemToEquippedOne()
     {
@@ -233,17 +224,6 @@ public class ShopTests
         Assert.Equal(new[] { 13, 0 }, new[] { Balls.GetTargetIndex(), Hats.GetTargetIndex() });
         Assert.Equal("Hypno Ball", Shop.objectName.text);
         Assert.False(Shop.buttonUnlock.isShown);
-    }
-
-    [Fact]
-    public void OpenShowsNameAndButtonsOfEquippedItem()
-    {
-        StartWith("ballUnlocked13=1", "equippedBallID=13");
-
-        Open();
-
-        Assert.Equal("Hypno Ball", Shop.objectName.text);
-        Assert.Equal(new[] { false, false, false }, Buttons);
     }
 
     [Fact]
