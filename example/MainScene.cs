@@ -113,13 +113,13 @@ public static class MainScene
         SettingsDebug settingsDebug = Add<SettingsDebug>("SettingsDebug", board[(int)BoardManager.Board.settings]);
         settingsDebug.popupObj = Obj("ClearPrefsPopup", settingsDebug.transform);
         NewText("ClearPrefsQuestion", settingsDebug.popupObj.transform, "Delete all saved data?");
-        settingsDebug.prefsClearedObj = Obj("Prefs cleared", settingsDebug.transform);
+        settingsDebug.prefsClearedObj = Obj("PrefsCleared", settingsDebug.transform);
         NewText("PrefsClearedText", settingsDebug.prefsClearedObj.transform, "Prefs cleared");
         settingsDebug.enableDisableGUIButtonText = NewText("GUIButton", settingsDebug.transform, "GUI: on");
         Add<Settings>("Settings").settingsDebug = settingsDebug;
 
         GameplayBoardController gameplayBoard = Add<GameplayBoardController>("GameplayBoardController");
-        gameplayBoard.startPanel = Obj("Tap to start", board[(int)BoardManager.Board.gameplay]);
+        gameplayBoard.startPanel = Obj("TapToStart", board[(int)BoardManager.Board.gameplay]);
         NewText("TapToStartText", gameplayBoard.startPanel.transform, "Tap to start");
         gameplayBoard.gameplayPanel = Obj("GameplayPanel", board[(int)BoardManager.Board.gameplay]);
         Add<GameplayProgressController>("GameplayProgressController").markers = Many(3, i => Obj("ProgressMarker" + i, gameplayBoard.gameplayPanel.transform));

@@ -14,21 +14,31 @@ public static class Game
 {
     public static StringWriter Log;
 
+    static readonly string PrefsFile = Path.Combine(Path.GetTempPath(), "game-tests-playerprefs-" + Environment.ProcessId + ".txt");
+
     public static void Start(bool keepPrefs = false)
     {
         EngineHost.Reset();
         GameManager.blockButtons = false;
         LevelSelectBoardController.ignoreStartGameButton = false;
         SettingsDebug.disableGUI = false;
-        string prefs = Path.Combine(Path.GetTempPath(), "game-tests-playerprefs-" + Environment.ProcessId + ".txt");
         if (!keepPrefs)
-            File.Delete(prefs);
-        PlayerPrefs.FilePath = prefs;
+            File.Delete(PrefsFile);
+        PlayerPrefs.FilePath = PrefsFile;
         Log = new StringWriter();
         Console.SetOut(Log);
         Console.SetError(Log);
         MainScene.Load();
         Commands.RunSeconds(1f);
+    }
+
+    /// <summary>
+    /// Starts on these saved prefs alone, each "key=value".
+    /// </summary>
+    public static void StartWith(params string[] prefs)
+    {
+        File.WriteAllLines(PrefsFile, prefs);
+        Start(keepPrefs: true);
     }
 
     public static void Run(params string[] commands)

@@ -19,15 +19,6 @@ public class MissionTests
 
     static string Missions(params string[] missions) => "missionsData=" + string.Concat(missions);
 
-    static void Start(params string[] prefs)
-    {
-        Game.Start();
-        PlayerPrefs.DeleteAll();
-        foreach (string[] pref in prefs.Select(p => p.Split('=')))
-            PlayerPrefs.SetString(pref[0], pref[1]);
-        Game.Start(keepPrefs: true);
-    }
-
     [Fact]
     public void FirstStartDrawsFourMissionsAndTheNextStartRestoresThem()
     {
@@ -52,7 +43,7 @@ public class MissionTests
     [InlineData("levelUnlocked_desert=1", "4|5|6|7|", "0,3,8,10")]
     public void DrawFollowsProgressCombosUnlocksAndTheLastSet(string levels, string lastUsed, string types)
     {
-        Start((levels + ";lastUsedMissions=" + lastUsed).Split(';'));
+        Game.StartWith((levels + ";lastUsedMissions=" + lastUsed).Split(';'));
 
         Assert.Equal(types, string.Join(",", A.Select(m => (int)m.type).OrderBy(t => t)));
         int comboLevel = A.Single(m => m.type == MissionsManager.MissionType.Make_at_least_combo_Y_in_level_X).levelID;
@@ -67,7 +58,7 @@ public class MissionTests
     [InlineData("levelProgress_meadow=100", "3,100,60,5", "missionValueIndex1level0", 0)]
     public void DrawnValuesComeFromTheTablesAndExtrapolate(string prefs, string values, string indexKey, int index)
     {
-        Start((prefs + ";lastUsedMissions=5|6|7|;levelMaxCombo_meadow=90").Split(';'));
+        Game.StartWith((prefs + ";lastUsedMissions=5|6|7|;levelMaxCombo_meadow=90").Split(';'));
 
         Assert.Equal(values, string.Join(",", A.OrderBy(m => m.type).Select(m => m.triggerValue)));
         Assert.Equal(index, PlayerPrefs.GetInt(indexKey, 0));
@@ -76,7 +67,7 @@ public class MissionTests
     [Fact]
     public void CountersCompleteMissionsAndAllDoneMakesTheChestWait()
     {
-        Start("exp=500", Missions(Progress, Done(Crowns), Turns, Jumps));
+        Game.StartWith("exp=500", Missions(Progress, Done(Crowns), Turns, Jumps));
 
         Game.Run("call MissionsManager AddMissionCounter turn 30", "call MissionsManager AddMissionCounter turn 40", "call MissionsManager SetMissionCounter jump 5");
         Assert.Equal((true, 60, true, 5), (A[2].isDone, A[2].counter, A[3].isDone, A[3].counter));
@@ -102,7 +93,7 @@ public class MissionTests
     [InlineData("8;5;False;False;-1;0;1;1;False|", "tapPerfect", 5, false, 0)]
     public void CounterFollowsTriggerTypeLevelAndCounterType(string mission, string counter, int value, bool done, int held)
     {
-        Start(Missions(mission, mission, mission, mission));
+        Game.StartWith(Missions(mission, mission, mission, mission));
         GameManager.Instance.currentLevelID = 0;
 
         Game.Run("call MissionsManager SetMissionCounter " + counter + " " + value);
@@ -114,7 +105,7 @@ public class MissionTests
     [Fact]
     public void CollectGivesExpAndDiamondsAndUpdatesFramesAndIcons()
     {
-        Start("exp=250", "diamonds=10", Missions(Done(Progress), Crowns, Done(Turns), Jumps));
+        Game.StartWith("exp=250", "diamonds=10", Missions(Done(Progress), Crowns, Done(Turns), Jumps));
 
         Game.Run("call MissionsManager CollectMission 0");
 
@@ -125,7 +116,7 @@ public class MissionTests
     [Fact]
     public void NewSetStepsBackTheValuesOfUnfinishedMissions()
     {
-        Start("lastUsedMissions=4|9|", "missionValueIndex0level0=1", "missionValueIndex4=3", "missionValueIndex9=1",
+        Game.StartWith("lastUsedMissions=4|9|", "missionValueIndex0level0=1", "missionValueIndex4=3", "missionValueIndex9=1",
             Missions(Progress, Done("3;100;False;False;0;100;0;1;False|"), "4;240;False;False;-1;0;1;1;False|", Done(Jumps)));
 
         M.GenerateNewMissions();
@@ -140,7 +131,7 @@ public class MissionTests
     [Fact]
     public void SkipButtonPlaysAVideoThenSkipsTheMissionWithoutReward()
     {
-        Start("diamonds=10", Missions(Done(Progress), Done(Crowns), Done(Turns), Jumps));
+        Game.StartWith("diamonds=10", Missions(Done(Progress), Done(Crowns), Done(Turns), Jumps));
 
         Game.Run("call MissionFrame@Mission3 SkipButton", "wait 1");
         Assert.Equal("Make 5 jumps", M.GetMissionToUnlockByVideoAdName());
@@ -157,7 +148,7 @@ public class MissionTests
     [Fact]
     public void ChestButtonGivesItsRewardOnce()
     {
-        Start("chestToOpen=1", "diamonds=10", "exp=950", Missions(Progress, Crowns, Turns, Jumps));
+        Game.StartWith("chestToOpen=1", "diamonds=10", "exp=950", Missions(Progress, Crowns, Turns, Jumps));
         Board.openChestParticlesTransform.position = new Vector3(3f, 4f, 0f);
 
         Game.Run("call MissionsBoardController ChestButton");
@@ -172,7 +163,7 @@ public class MissionTests
     [Fact]
     public void UncollectedRewardsGoToTheDiamonds()
     {
-        Start("diamonds=10", Missions(Done(Progress), Done(Crowns, "True"), "4;60;True;False;-1;0;1;1;True|", Jumps));
+        Game.StartWith("diamonds=10", Missions(Done(Progress), Done(Crowns, "True"), "4;60;True;False;-1;0;1;1;True|", Jumps));
 
         M.AddUncollectedMissionsReward();
 
@@ -185,7 +176,7 @@ public class MissionTests
         Game.Start();
         Assert.Equal("1", Board.playerLevelText.text);
 
-        Start("exp=950", "playerLevel=3");
+        Game.StartWith("exp=950", "playerLevel=3");
         Assert.Equal((3, 0.375f, 150, 250), (M.PlayerLevel, M.PlayerLevelUpProgres, M.ExpSinceLastLevelUp, M.ExpToNextLevelUp));
         M.ExperiencePoints = 1300;
         Assert.Equal(1f, M.PlayerLevelUpProgres);
@@ -199,7 +190,7 @@ public class MissionTests
     [Fact]
     public void DiamondPacksOpenTheStoreVideoGivesTenAndMoneyIsSpent()
     {
-        Start("diamonds=10");
+        Game.StartWith("diamonds=10");
 
         Game.Run("call MissionsManager BuySmallDiamondsPack", "call MissionsManager BuyMediumDiamondsPack", "call MissionsManager BuyBigDiamondsPack", "call MissionsManager BuyDiamondsForVideo", "wait 2.9");
         Assert.Equal(3, Game.Log.ToString().Split("OpenURL market://details?id=").Length - 1);
@@ -216,7 +207,7 @@ public class MissionTests
     [Fact]
     public void DescriptionsAndProgressFillInLevelAndValue()
     {
-        Start(Missions("0;20;False;False;1;5;0;1;False|", Crowns, Turns, Jumps));
+        Game.StartWith(Missions("0;20;False;False;1;5;0;1;False|", Crowns, Turns, Jumps));
 
         string text = "Get to 20% in \"Castle\"";
         Assert.Equal((text, text, 25, "5/20"), (A[0].GetDescription(), A[0].GetTranslatedDescription(), A[0].GetMissionProgress(), A[0].GetMissionProgressString()));
@@ -227,7 +218,7 @@ public class MissionTests
     [Fact]
     public void BrokenSavedMissionKeepsTheFieldsReadBeforeTheError()
     {
-        Start(Missions("9;5;True;x;2;7;1;1;False|", Crowns, Turns, Jumps));
+        Game.StartWith(Missions("9;5;True;x;2;7;1;1;False|", Crowns, Turns, Jumps));
 
         Assert.Equal((MissionsManager.MissionType.Make_X_jumps_in_total, 5, true, false), (A[0].type, A[0].triggerValue, A[0].isDone, A[0].isCollected));
         Assert.Contains("ActiveMission constructor Exception", Game.Log.ToString());
@@ -236,7 +227,7 @@ public class MissionTests
     [Fact]
     public void ChestShowsOnTheMissionsBoardOnceAllAreDone()
     {
-        Start(Missions(Done(Progress), Done(Crowns), Done(Turns), Jumps));
+        Game.StartWith(Missions(Done(Progress), Done(Crowns), Done(Turns), Jumps));
 
         Game.Run("call MissionsManager AddMissionCounter jump 5", "call BoardManager SwitchBoard missions", "wait 1");
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -27,12 +26,6 @@ public class ShopTests
 
     static int Diamonds => MissionsManager.Instance.missionBoardController.Diamonds;
 
-    static void StartWith(params string[] prefs)
-    {
-        File.WriteAllLines(Path.Combine(Path.GetTempPath(), "game-tests-playerprefs-" + Environment.ProcessId + ".txt"), prefs);
-        Game.Start(keepPrefs: true);
-    }
-
     static void Open(params string[] then)
     {
         Game.Run("call BoardManager SwitchBoard shop", "wait 2");
@@ -42,7 +35,7 @@ public class ShopTests
     [Fact]
     public void OpenSlidesInOnEquippedItemsAndCloseSlidesOut()
     {
-        StartWith("ballUnlocked13=1", "hatUnlocked2=1", "equippedBallID=13", "equippedHatID=2");
+        Game.StartWith("ballUnlocked13=1", "hatUnlocked2=1", "equippedBallID=13", "equippedHatID=2");
 
         Open();
 
@@ -86,7 +79,7 @@ public class ShopTests
     [Fact]
     public void ButtonsFollowEquippedUnlockedAndLockedItems()
     {
-        StartWith("ballUnlocked1=1", "hatUnlocked1=1", "equippedHatID=1");
+        Game.StartWith("ballUnlocked1=1", "hatUnlocked1=1", "equippedHatID=1");
 
         Open();
         Assert.Equal(new[] { false, false, false }, Buttons);
@@ -128,7 +121,7 @@ public class ShopTests
     [Fact]
     public void BuyingSpendsSavesUnlocksThenEquips()
     {
-        StartWith("diamonds=1000");
+        Game.StartWith("diamonds=1000");
 
         Open("call Shop ScrollRightButton", "wait 1.5", "call Shop ButtonUnlock");
 
@@ -146,7 +139,7 @@ public class ShopTests
     [Fact]
     public void ShopButtonsAreIgnoredWhileUnlockAnimationPlays()
     {
-        StartWith("diamonds=2000", "shopState=1");
+        Game.StartWith("diamonds=2000", "shopState=1");
 
         Open("call Shop ScrollRightButton", "wait 1.5", "call Shop ButtonUnlock",
             "call Shop ScrollRightButton", "call Shop ButtonUnlock", "call Shop ButtonEquip", "call Shop ShowBallsShop", "wait 1");
@@ -181,7 +174,7 @@ public class ShopTests
     [Fact]
     public void EquipFollowsMenuPreviewAndUnequipTakesHatOff()
     {
-        StartWith("ballUnlocked1=1", "hatUnlocked1=1");
+        Game.StartWith("ballUnlocked1=1", "hatUnlocked1=1");
 
         Open("call Shop ScrollRightButton", "wait 1.5", "call Shop ButtonEquip");
         Assert.Equal(1, Pref("equippedBallID"));
@@ -202,7 +195,7 @@ public class ShopTests
     [Fact]
     public void FiguresForTheGameReadSavedItems()
     {
-        StartWith("ballUnlocked1=1", "ballUnlocked13=1", "hatUnlocked2=1", "equippedBallID=13", "equippedHatID=2", "diamonds=3000");
+        Game.StartWith("ballUnlocked1=1", "ballUnlocked13=1", "hatUnlocked2=1", "equippedBallID=13", "equippedHatID=2", "diamonds=3000");
 
         Assert.Equal(new[] { 2, 1, 2300, 2000, 27, 5, 3, 5 }, new[]
         {
@@ -215,7 +208,7 @@ public class ShopTests
     [Fact]
     public void SwitchingTabsReturnsSliderFromLockedItemToEquippedOne()
     {
-        StartWith("ballUnlocked13=1", "hatUnlocked13=1", "equippedBallID=13");
+        Game.StartWith("ballUnlocked13=1", "hatUnlocked13=1", "equippedBallID=13");
         Open(Enumerable.Repeat("call Shop ScrollLeftButton", 10).Append("wait 1.5").ToArray());
         Assert.Equal(3, Balls.GetTargetIndex());
         Game.Run("call Shop ShowHatsShop", "wait 2.5", "call Shop ScrollRightButton", "call Shop ScrollRightButton",
@@ -229,7 +222,7 @@ public class ShopTests
     [Fact]
     public void TutorialShowsBallsThenHatsThenGoesToShopOverLevelSelect()
     {
-        StartWith("diamonds=1000");
+        Game.StartWith("diamonds=1000");
 
         Assert.True(Tutorial.CanShow());
         Game.Run("call ShopTutorialController Show");
@@ -255,7 +248,7 @@ public class ShopTests
     [InlineData(3000, 0, 0, null)]
     public void LeavingLevelShowsTutorialOnlyWhenItCanShow(int diamonds, int balls, int hats, string shown)
     {
-        StartWith("diamonds=" + diamonds, "canShowBallShopTutorial=" + balls, "canShowHatsShopTutorial=" + hats);
+        Game.StartWith("diamonds=" + diamonds, "canShowBallShopTutorial=" + balls, "canShowHatsShopTutorial=" + hats);
 
         Game.Run("call LevelManager StartLevelButtonPressed 0", "wait 3", "call LevelManager StartLevelGameplay", "call GameManager ShowLevelsBoard");
 
