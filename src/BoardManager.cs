@@ -116,7 +116,7 @@ public class BoardManager : MonoBehaviour
         // save past board
         if (lastBoards.Contains(toBoard))
         {
-            lastBoards.Clear();
+            while ((Board)lastBoards.Pop() != toBoard) { }
         }
 
         lastBoards.Push(toBoard);

@@ -243,12 +243,12 @@ public class LevelManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// From a development level (-1) this reloads the same ID, because development levels have no
-	/// next entry in the list.
+	/// From a development level (negative ID) this reloads the same ID, because development levels
+	/// have no next entry in the list.
 	/// </summary>
 	public void LoadNextLevel()
 	{
-        if (currentLevelID == -1)
+        if (currentLevelID < 0)
         {
             LoadLevel(currentLevelID);
         }
@@ -377,6 +377,7 @@ public class LevelManager : MonoBehaviour
 		if (GameManager.Instance.darkModeEnabled && GameManager.Instance.darkModeMaterialEnabled) {
 			RenderSettings.fogColor = Color.black;
 			CameraMove.Instance.gameCamera.backgroundColor = Color.black;
+			RenderSettings.fog = true;
 			RenderSettings.fogStartDistance = 0;
 			RenderSettings.fogEndDistance = 200;
 		} else {

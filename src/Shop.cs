@@ -1089,13 +1089,12 @@ public class Shop : MonoBehaviour
         int diamondsCount = MissionsManager.Instance.missionBoardController.Diamonds;
         for (int a = 0; a < ballPrices.Length; a++)
         {
-            if (ballPrices[a] <= diamondsCount)
+            if (ballPrices[GetBallIndexFromID (a)] <= diamondsCount && !IsObjectUnlocked (State.balls, a))
                 count++;
         }
 
-        // Counts affordable items, including item 0 at price 0, then removes both unlocked items
-        // and item 0. Unlocked items above the diamond count still lower the result.
-        return count - GetUnlockedBallsCount () - 1;
+        // Counts the locked items that the diamonds held can pay for.
+        return count;
     }
 
     public int GetAvailableHatsCount ()
@@ -1104,10 +1103,10 @@ public class Shop : MonoBehaviour
         int diamondsCount = MissionsManager.Instance.missionBoardController.Diamonds;
         for (int a = 0; a < hatPrices.Length; a++)
         {
-            if (hatPrices[a] <= diamondsCount)
+            if (hatPrices[GetHatIndexFromID (a)] <= diamondsCount && !IsObjectUnlocked (State.hats, a))
                 count++;
         }
 
-        return count - GetUnlockedHatsCount () - 1;
+        return count;
     }
 }

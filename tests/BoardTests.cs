@@ -93,6 +93,10 @@ public class BoardTests
         Boards.BackBoard();
         Assert.Equal(Board.levelSelect, Boards.currentBoard);
         Assert.Equal(new object[] { Board.levelSelect }, Boards.lastBoards.ToArray());
+
+        Game.Run("call BoardManager SwitchBoard settings", "call BoardManager SwitchBoard shop", "wait 2",
+            "call BoardManager SwitchBoard settings", "key Escape");
+        Assert.Equal(Board.levelSelect, Boards.currentBoard);
     }
 
     [Fact]

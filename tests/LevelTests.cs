@@ -114,7 +114,7 @@ public class LevelTests
     [InlineData(1, 1, false, true, false, 0f, 0f)]
     [InlineData(2, 2, false, false, true, 12f, 80f)]
     [InlineData(-1, 3, false, false, true, 5f, 50f)]
-    [InlineData(2, 2, true, true, true, 0f, 200f)]
+    [InlineData(2, 2, true, false, true, 0f, 200f)]
     public void LevelSetsLightFogAndBackground(int id, int colours, bool dark, bool fogBefore, bool fog, float start, float end)
     {
         Game.Start();
