@@ -255,7 +255,7 @@ public class Shop : MonoBehaviour
                 // scrollers[1] must be hats.
                 if (!IsObjectUnlocked ((State) shopIndex, a))
                 {
-                    Transform paddle = ((GameObject) Instantiate (scrollerPaddle)).transform;
+                    Transform paddle = Instantiate (scrollerPaddle).transform;
 
                     paddle.parent = scrollers[shopIndex].transform;
                     paddle.localPosition = new Vector3 (-scrollers[shopIndex].pozycje[a], 0.04f, -2f);
@@ -969,7 +969,7 @@ public class Shop : MonoBehaviour
     {
         playingUnlockObjectAnim = true;
 
-        BoardManager.Instance.boards[4].HideControls ();
+        BoardManager.Instance.boards[(int)BoardManager.Board.shop].HideControls ();
         invisibleUnlockButton.SetActive (false);
         buttonUnlock.Hide ();
 
@@ -998,7 +998,7 @@ public class Shop : MonoBehaviour
 
         yield return new WaitForSecondsRealtime (0.5f);
 
-        BoardManager.Instance.boards[4].Show ();
+        BoardManager.Instance.boards[(int)BoardManager.Board.shop].Show ();
 
         for (int a = 0; a < scrollers.Length; a++)
         {
