@@ -334,7 +334,7 @@ public class MissionsManager : MonoBehaviour {
 				// This is the best combo as a whole percent of the level maximum, truncated.
 				// Example: best 37 with max 120 gives 3700/120 = 30. The loop then picks 40, and
 				// the trigger becomes 40*0.01*120 = 48.
-				int levelComboMaxPercForMission = (int)((float)((int)(GameDataManager.Instance.GetLevelMaxCombo(levelID)*100))/(float)LevelManager.Instance.levelsInfo[levelID].maxCombo);
+				int levelComboMaxPercForMission = (int)((float)(GameDataManager.Instance.GetLevelMaxCombo(levelID)*100)/LevelManager.Instance.levelsInfo[levelID].maxCombo);
 				Debug.Log("levelID = "+levelID+", levelMaxComboPercentage = "+levelComboMaxPercForMission+", maxCombo = "+LevelManager.Instance.levelsInfo[levelID].maxCombo);
 				int safetyParam = 0;
 				while(missionParameters[missionID].missionValues[missionValueIndex]<levelComboMaxPercForMission)
@@ -766,9 +766,9 @@ public class MissionsManager : MonoBehaviour {
 								Debug.LogError("[GalmeLor] wd exp");
 								break;
 							}
-							// Random.Range with ints excludes the upper bound. This yields types 4
-							// up to COUNT-1, the global types in the table.
-							tmpMissionType = (MissionType)UnityEngine.Random.Range(4, (int)MissionType.COUNT);
+							// Random.Range with ints excludes the upper bound. This yields types
+							// Make_X_turns_in_total up to COUNT-1, the global types in the table.
+							tmpMissionType = (MissionType)UnityEngine.Random.Range((int)MissionType.Make_X_turns_in_total, (int)MissionType.COUNT);
 						} 
 						while(lastUsedMission.Contains((int)tmpMissionType) || currentUsedMission.Contains((int)tmpMissionType) || !CanShowMission((int)tmpMissionType));
 
